@@ -32,13 +32,5 @@ namespace VelraNex
 
             return createNew;
         }
-
-        public static void ReleaseMutex()
-        {
-            if (m_pMutex != null)
-            {
-                m_pMutex.ReleaseMutex();
-            }
-        }
     }
 }

@@ -13,8 +13,6 @@ namespace VelraNex
     /// </summary>
     public partial class App : Application
     {
-        public static AppData m_AppData = default;
-
         private static Mutex mutex = null;
         protected override void OnStartup(StartupEventArgs e)
         {

@@ -31,23 +31,6 @@ namespace VelraNex
     }
 
     /// <summary>
-    /// 게임 구동 상태 정보.
-    /// </summary>
-    public class GameStatus
-    {
-        //게임 구동 상태
-        public RUNNING_STATUS _status;
-        //실행 타이머
-        public DispatcherTimer _timer;
-
-        public GameStatus(RUNNING_STATUS status, DispatcherTimer timer)
-        {
-            _status = status;
-            _timer = timer;
-        }
-    }
-
-    /// <summary>
     /// MainWindow.xaml에 대한 상호 작용 논리
     /// </summary>
     public partial class MainWindow : Window

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base class of PayloadRecord.
+/// </summary>
+internal abstract class RecordBase
+{
+}
