@@ -2,7 +2,7 @@
 // is computed from the data folder beside this file: data/launcher/<N>/ holds the launcher's
 // files of version N, data/game/<v>/ the game's files of version v, sent as <v>.zip.
 using System;
-using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -10,6 +10,7 @@ using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json;
+using System.Web;
 
 namespace PatchServer
 {
@@ -58,10 +59,7 @@ namespace PatchServer
 
             if (request.HttpMethod == "POST")
             {
-                string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-                Dictionary<string, string> form = body.Split('&', StringSplitOptions.RemoveEmptyEntries)
-                    .Select(pair => pair.Split('=', 2))
-                    .ToDictionary(pair => WebUtility.UrlDecode(pair[0]), pair => pair.Length > 1 ? WebUtility.UrlDecode(pair[1]) : "");
+                NameValueCollection form = HttpUtility.ParseQueryString(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd());
 
                 object answer = null;
                 if (path == "/getLauncherInfo")
@@ -69,7 +67,7 @@ namespace PatchServer
                 else if (path == "/getGameVersion")
                     answer = new { Code = 200, ReleaseGameVersion = LatestGameVersion() };
                 else if (path == "/getGameFileData")
-                    answer = GameFileData(form.GetValueOrDefault("Version", ""));
+                    answer = GameFileData(form["Version"]);
 
                 if (answer == null)
                 {
@@ -153,12 +151,9 @@ namespace PatchServer
 
         static byte[] ZipFolder(string folder)
         {
-            string zipPath = Path.GetTempFileName();
-            File.Delete(zipPath);
-            ZipFile.CreateFromDirectory(folder, zipPath);
-            byte[] zip = File.ReadAllBytes(zipPath);
-            File.Delete(zipPath);
-            return zip;
+            MemoryStream zip = new MemoryStream();
+            ZipFile.CreateFromDirectory(folder, zip);
+            return zip.ToArray();
         }
 
         // 런처가 여유 MiB와 비교하는 크기, 올림

@@ -11,8 +11,7 @@ namespace VelraNex.Helper
     /// </summary>
     public class CallApi
     {
-        public delegate void ResultEventHandler();
-        public event ResultEventHandler ResultEvent;
+        public event Action ResultEvent;
 
         //응답 본문, 실패 시 "-1"
         public string _resultString;
