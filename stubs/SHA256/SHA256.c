@@ -1,5 +1,5 @@
 /* Stand-in for the native SHA256.dll that src/VelraNex/SHA.cs imports (the launcher's own
-   DLL is not in this code). Built on Linux as a shared object named SHA256.dll:
+   DLL is not in this code). Built with gcc as SHA256.dll, on Linux or with MinGW-w64 on Windows:
    gcc -shared -fPIC -o SHA256.dll SHA256.c -lcrypto */
 #include <string.h>
 #include <openssl/evp.h>
