@@ -2,7 +2,6 @@
 // is computed from the data folder beside this file: data/launcher/<N>/ holds the launcher's
 // files of version N, data/game/<v>/ the game's files of version v, sent as <v>.zip.
 using System;
-using System.Collections.Specialized;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -59,15 +58,13 @@ namespace PatchServer
 
             if (request.HttpMethod == "POST")
             {
-                NameValueCollection form = HttpUtility.ParseQueryString(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd());
-
                 object answer = null;
                 if (path == "/getLauncherInfo")
                     answer = LauncherInfo();
                 else if (path == "/getGameVersion")
                     answer = new { Code = 200, ReleaseGameVersion = LatestGameVersion() };
                 else if (path == "/getGameFileData")
-                    answer = GameFileData(form["Version"]);
+                    answer = GameFileData(HttpUtility.ParseQueryString(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd())["Version"]);
 
                 if (answer == null)
                 {
