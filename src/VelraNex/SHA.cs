@@ -12,7 +12,7 @@ namespace VelraNex
 		public static string GetSHA(string guid)
 		{
 			StringBuilder input = new StringBuilder(Environment.MachineName + guid + DateTime.Now.ToString("%m"));
-			StringBuilder output = new StringBuilder();
+			StringBuilder output = new StringBuilder(65); //64자 + NUL
 			SHA256(input, output);
 			return output.ToString();
 		}
