@@ -51,6 +51,7 @@ namespace VelraNex
         public static GameData m_GameData = new GameData();
 
         CallApi _apiWorker;
+        CallApi _launcherApiWorker; //런처 버전 조회 전용, _apiWorker와 나눈다
         GameStatus[] gameStatus = new GameStatus[RUNNING_COUNT] { new GameStatus(RUNNING_STATUS.run, null), new GameStatus(RUNNING_STATUS.run, null) };
         public const int RUNNING_COUNT = 2; //다중 실행 모드 시 사용할 2를 정수로 변환, 전역 변수들.
         IntPtr handle = IntPtr.Zero;
@@ -245,9 +246,9 @@ namespace VelraNex
                 Dictionary<string, string> dicParam = new Dictionary<string, string>();
                 dicParam.Add("ServiceID", "810");
 
-                _apiWorker = new CallApi(getPatchApiUrl() + "/getLauncherInfo", dicParam);
-                _apiWorker.ResultEvent += _worker_LauncherVersion_RunWorkerCompleted;
-                _apiWorker.DoCallPostAsync();
+                _launcherApiWorker = new CallApi(getPatchApiUrl() + "/getLauncherInfo", dicParam);
+                _launcherApiWorker.ResultEvent += _worker_LauncherVersion_RunWorkerCompleted;
+                _launcherApiWorker.DoCallPostAsync();
             }
             catch (Exception ex)
             {
@@ -290,10 +291,10 @@ namespace VelraNex
 
                 Console.WriteLine("App Path : " + App.m_AppData.path);
 
-                Console.WriteLine("_resultString : " + _apiWorker._resultString);
-                if (_apiWorker._resultString != "-1")
+                Console.WriteLine("_resultString : " + _launcherApiWorker._resultString);
+                if (_launcherApiWorker._resultString != "-1")
                 {
-                    JObject jotemp = JObject.Parse(_apiWorker._resultString);
+                    JObject jotemp = JObject.Parse(_launcherApiWorker._resultString);
 
                     //에러코드
                     if (int.Parse(jotemp["Code"].ToString()) == 200)
