@@ -91,6 +91,12 @@ namespace VelraNex {
         }
         
         private void Completed(object sender, System.ComponentModel.AsyncCompletedEventArgs e) {
+            ((System.Net.WebClient)sender).Dispose();
+            if (e.Error != null) {
+                this.DialogResult = false;
+                this.Close();
+                return;
+            }
             this._downloadCount++;
             this.pbStatus.Value = 100;
             if ((this._downloadCount >= this._arrDownloadFileInfo.Length)) {
