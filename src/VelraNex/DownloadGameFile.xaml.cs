@@ -189,7 +189,9 @@ namespace VelraNex {
         
         private void Completed(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            ((System.Net.WebClient)sender).Dispose();
             if (e.Error != null) {
+                this._ticker.Stop();
                 this.DialogResult = false;
                 this.Close();
                 return;
