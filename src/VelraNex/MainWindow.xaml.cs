@@ -328,6 +328,7 @@ namespace VelraNex
                             Console.WriteLine("Disk Free Size : " + freeSpace.ToString());
                             if (totSize >= freeSpace)
                             {
+                                System.Windows.MessageBox.Show("디스크 용량이 부족합니다.\r\n필요한 용량은 " + totSize.ToString() + "MB 입니다.\r\n용량 확인 후 다시 시작하세요", "VelraNex");
                                 System.Environment.Exit(0);
                                 Process.GetCurrentProcess().Kill();
                                 Close();
@@ -713,7 +714,7 @@ namespace VelraNex
 
                             if (key != null)
                             {
-                                string path = System.IO.Path.GetDirectoryName(App.m_AppData.path) + "\\client";
+                                string path = installDir;
 
                                 key.SetValue("PATH", path);
                                 m_GameData.file = "SyraVo.exe";
@@ -725,7 +726,7 @@ namespace VelraNex
                             try
                             {
                                 //클라 버전 파일 쓰기
-                                StreamWriter sw = new StreamWriter(new FileStream(m_GameData.path + g.VERSION_PATH, FileMode.OpenOrCreate));
+                                StreamWriter sw = new StreamWriter(new FileStream(m_GameData.path + g.VERSION_PATH, FileMode.Create));
 
                                 string str = g.VERSION_TEXT + "=" + m_GameData.curVersion;
                                 sw.WriteLine("{0}", str);
