@@ -33,7 +33,13 @@ namespace VelraNex
                     proc.UseShellExecute = true;
                     proc.FileName = Assembly.GetEntryAssembly().CodeBase;
                     proc.Verb = "runas";
-                    Process.Start(proc);
+                    try
+                    {
+                        Process.Start(proc);
+                    }
+                    catch (System.ComponentModel.Win32Exception)
+                    { //권한 상승을 거부한 경우, 그대로 종료
+                    }
                     Application.Current.Shutdown();
                     return;
                 }
