@@ -76,7 +76,7 @@ namespace VelraNex {
                 this._stopWatch.Restart();
                 this._ticker.Start();
                 System.Net.WebClient webClient = new System.Net.WebClient();
-                global::System.Uri url = new System.Uri(this._serverUrl[0]);
+                System.Uri url = new System.Uri(this._serverUrl[0]);
                 webClient.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(this.Completed);
                 webClient.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(this.DownloadProgress);
                 webClient.DownloadFileAsync(url, this._DownloadFullName);
@@ -286,7 +286,7 @@ namespace VelraNex {
                             });
 
                             ++unzipFileCount;
-                            int unzipPer = System.Convert.ToInt32(100 * unzipFileCount /  totalFileCount);
+                            int unzipPer = 100 * unzipFileCount / totalFileCount;
                             this.DispFIleCount(totalFileCount, unzipFileCount);
                             this.ImgProgress.Value = unzipPer;
                             this.SetPerNumber(unzipPer);

@@ -365,8 +365,7 @@ namespace VelraNex
                             //자식에게 mutex 핸들을 넘기지 않기위해 사용.
                             App.ReleaseMutex();
 
-                            Process myProcess;
-                            myProcess = Process.Start(new ProcessStartInfo(App.m_AppData.path + "\\" + App.m_AppData.file)
+                            Process.Start(new ProcessStartInfo(App.m_AppData.path + "\\" + App.m_AppData.file)
                             {
                                 CreateNoWindow = true,
                                 UseShellExecute = false,
@@ -422,7 +421,7 @@ namespace VelraNex
                     while (reader.Peek() >= 0)
                     {
                         string[] str;
-                        str = reader.ReadLine().ToString().Split(new string[] { "=" }, StringSplitOptions.None);
+                        str = reader.ReadLine().Split(new string[] { "=" }, StringSplitOptions.None);
                         if (str[0] == g.VERSION_TEXT)
                         {
                             m_GameData.curVersion = str[1];
@@ -714,9 +713,7 @@ namespace VelraNex
 
                             if (key != null)
                             {
-                                string path = installDir;
-
-                                key.SetValue("PATH", path);
+                                key.SetValue("PATH", installDir);
                                 m_GameData.file = "SyraVo.exe";
                                 key.SetValue("FILE", m_GameData.file);
 

@@ -185,7 +185,7 @@ namespace VelraNex
 
 			string fontPath = GetFontPath(key);
 
-			((MainWindow)MainWindow.Instance).UpdateFontFamily(fontPath);
+			MainWindow.Instance.UpdateFontFamily(fontPath);
 		}
 	}
 }
