@@ -273,10 +273,10 @@ namespace VelraNex {
                     foreach (ZipArchiveEntry zipEntry in archive.Entries)
                     {
                         string entryPath = GetEntryPath(backupFolder, zipEntry.FullName);
-                        string loggingDirectory = System.IO.Path.GetDirectoryName(entryPath);
-                        if (!System.IO.Directory.Exists(loggingDirectory))
+                        string entryDirectory = System.IO.Path.GetDirectoryName(entryPath);
+                        if (!System.IO.Directory.Exists(entryDirectory))
                         {
-                            System.IO.Directory.CreateDirectory(loggingDirectory);
+                            System.IO.Directory.CreateDirectory(entryDirectory);
                         }
                         if (zipEntry.Name != String.Empty)
                         {

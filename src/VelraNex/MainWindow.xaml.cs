@@ -828,11 +828,11 @@ namespace VelraNex
 
         public void UpdateFontFamily(string strFontPath)
         {
-            Label lbltest0 = (Label)GameInstallButton.Template.FindName("buttonText", GameInstallButton);
-            Label lbltest1 = (Label)GameUpdateButton.Template.FindName("buttonText", GameUpdateButton);
+            Label installButtonText = (Label)GameInstallButton.Template.FindName("buttonText", GameInstallButton);
+            Label updateButtonText = (Label)GameUpdateButton.Template.FindName("buttonText", GameUpdateButton);
 
-            lbltest0.Content = RegionManager.GetString(34);
-            lbltest1.Content = RegionManager.GetString(17);
+            installButtonText.Content = RegionManager.GetString(34);
+            updateButtonText.Content = RegionManager.GetString(17);
         }
         
 
