@@ -40,13 +40,8 @@ namespace VelraNex {
                 string downloadServerUrl = (_serverUrl + (('/' + _version) 
                             + ('/' + downloadFileName)));
                 string downloadPath = (_localPath + ('\\' + downloadFileName));
-                string filepath = (_localPath + ('\\' + downloadFileName));
                 if ((downloadPath.LastIndexOf("/") > 0)) {
                     System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(downloadPath.Substring(0, downloadPath.LastIndexOf('/')));
-                    if ((di.Exists == false)) {
-                        di.Create();
-                    }
-                    di = new System.IO.DirectoryInfo(filepath.Substring(0, filepath.LastIndexOf('/')));
                     if ((di.Exists == false)) {
                         di.Create();
                     }
